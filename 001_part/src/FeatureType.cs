@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public enum FeatureType
+{
+    Mountains = 0,
+    Hills = 1,
+    Plateaus = 2,
+}

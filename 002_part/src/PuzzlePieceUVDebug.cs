@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PuzzlePieceUVDebug : MonoBehaviour {
+
+	void OnDrawGizmos() {
+		MeshFilter mf = GetComponent<MeshFilter>();
+		Mesh mesh = mf.mesh;
+		
+		for(int i = 0; i < mesh.vertexCount; i++){
+			Vector3 vector = (Vector3) (mesh.uv[i].x * mesh.tangents[i]);
+			Vector3 binormal = Vector3.Cross(mesh.normals[i], (Vector3) mesh.tangents[i]);
+			vector += mesh.uv[i].y * binormal;
+			vector = this.transform.TransformPoint(vector);
+			Gizmos.DrawRay(this.transform.TransformPoint(mesh.vertices[i]), vector);
+		}
+	}
+}

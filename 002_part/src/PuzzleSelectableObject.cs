@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class PuzzleSelectableObject : MonoBehaviour {
+	protected bool isSelected;
+	protected Vector3 initialMousePos;
+
+	protected bool willTranslate;
+	protected bool willRotate;
+	protected Vector3 transformAxis;
+
+	public float translateAxisScaler = 2.0f;
+	public float rotateAxisScaler = 2.0f;
+
+	public void select(Vector3 axis, Vector3 mousePos){
+		this.isSelected = true;
+		this.transformAxis.x = axis.x;
+		this.transformAxis.y = axis.y;
+		this.transformAxis.z = axis.z;
+		this.initialMousePos.x = mousePos.x;
+		this.initialMousePos.y = mousePos.y;
+		this.initialMousePos.z = mousePos.z;
+	}
+
+	public void turnGravity(){
+		this.rigidbody.useGravity = !this.rigidbody.useGravity;
+	}
+
+	public void turnFreeze(){
+		if(this.rigidbody.constraints == RigidbodyConstraints.None){
+			this.rigidbody.constraints = RigidbodyConstraints.FreezeAll;
+			Debug.Log("Freeze All");
+		}else{
+			this.rigidbody.constraints = RigidbodyConstraints.None;
+			Debug.Log("Freeze None");
+		}
+	}
+
+	// Use this for initialization
+	void Start () {
+		this.transformAxis = new Vector3(0.0f, 1.0f, 0.0f);
+		Vector3 mousePos = Input.mousePosition;
+		this.rigidbody.constraints = RigidbodyConstraints.None;
+		this.initialMousePos = new Vector3(mousePos.x, mousePos.y, mousePos.z);
+		this.isSelected = false;
+		this.willTranslate = false;
+		this.willRotate = false;
+	}
+}
