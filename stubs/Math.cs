@@ -27,7 +27,7 @@ namespace UnityEngine {
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
-		public float this[int i] { get { return i == 0 ? x : i == 1 ? y : z; } }
+		internal float this[int i] { get { return i == 0 ? x : i == 1 ? y : z; } }
 		public float magnitude { get { return Mathf.Sqrt(Dot(this, this)); } }
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
@@ -81,14 +81,14 @@ namespace UnityEngine {
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 
-		public static Quaternion AngleAxis(float degrees, Vector3 axis) {
+		internal static Quaternion AngleAxis(float degrees, Vector3 axis) {
 			axis = axis.normalized;
 			float half = degrees * Mathf.Deg2Rad / 2;
 			float s = Mathf.Sin(half);
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(half));
 		}
 
-		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
 		public Vector3 eulerAngles {
 			get {
@@ -117,15 +117,15 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public const float PI = (float) Math.PI;
-		public const float Deg2Rad = PI / 180;
-		public const float Rad2Deg = 180 / PI;
+		internal const float Deg2Rad = PI / 180;
+		internal const float Rad2Deg = 180 / PI;
 
-		public static float Sqrt(float f) { return (float) Math.Sqrt(f); }
+		internal static float Sqrt(float f) { return (float) Math.Sqrt(f); }
 		public static float Sin(float f) { return (float) Math.Sin(f); }
 		public static float Cos(float f) { return (float) Math.Cos(f); }
-		public static float Tan(float f) { return (float) Math.Tan(f); }
-		public static float Asin(float f) { return (float) Math.Asin(f); }
-		public static float Atan2(float y, float x) { return (float) Math.Atan2(y, x); }
+		internal static float Tan(float f) { return (float) Math.Tan(f); }
+		internal static float Asin(float f) { return (float) Math.Asin(f); }
+		internal static float Atan2(float y, float x) { return (float) Math.Atan2(y, x); }
 		public static float Pow(float f, float p) { return (float) Math.Pow(f, p); }
 		public static float Floor(float f) { return (float) Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int) Math.Floor(f); }
