@@ -126,6 +126,7 @@ namespace UnityEngine {
 		internal static float Tan(float f) { return (float) Math.Tan(f); }
 		internal static float Asin(float f) { return (float) Math.Asin(f); }
 		internal static float Atan2(float y, float x) { return (float) Math.Atan2(y, x); }
+		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Pow(float f, float p) { return (float) Math.Pow(f, p); }
 		public static float Floor(float f) { return (float) Math.Floor(f); }
 		public static int FloorToInt(float f) { return (int) Math.Floor(f); }

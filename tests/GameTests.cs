@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -129,6 +130,14 @@ public class GameTests {
 		Assert.Equal(0, uv.Min(), 4);
 		Assert.Equal(1, uv.Max(), 4);
 		Assert.Equal(Vector3.zero, Box(pieces).center);
+	}
+
+	[Fact]
+	public void J4_MorePiecesThanCellsGiveEveryCellItsOwnPiece() {
+		Task load = Task.Run(() => { StartGame(30, 3); Play("frames 1"); });
+		Assert.True(load.Wait(10000));
+		Assert.Equal(27, Find<PuzzlePieceController>().Length);
+		Assert.Equal(27, Find<PuzzlePieceIndex>().Length);
 	}
 
 	[Fact]

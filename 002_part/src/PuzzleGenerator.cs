@@ -315,7 +315,7 @@ public class PuzzleGenerator : MonoBehaviour {
 	}
 
 	public void generatePuzzle(int _puzzleSize, int _numPuzzleGroups){
-		numPuzzleGroups = _numPuzzleGroups;
+		numPuzzleGroups = Mathf.Min(_numPuzzleGroups, _puzzleSize * _puzzleSize * _puzzleSize);
 		puzzleSize = _puzzleSize;
 
 		this.pESize = this.puzzlePiece.renderer.bounds;
