@@ -236,6 +236,9 @@ public class GameTests {
 		Assert.True(radio.isPlaying);
 		string[] played = output.ToString().Split('\n').Where(l => l.StartsWith("Radio plays")).ToArray();
 		Assert.Equal(new string[] { "Radio plays song1", "Radio plays song2", "Radio plays song1", "Radio plays song2" }, played.Take(4));
+
+		new GameObject("Mute").AddComponent<PuzzleRadio>().clips = radio.GetComponent<PuzzleRadio>().clips;
+		Play("frames 1");
 	}
 
 	[Fact]

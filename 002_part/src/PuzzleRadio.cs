@@ -17,7 +17,7 @@ public class PuzzleRadio : MonoBehaviour {
 				nextClip = 0;
 			}
 			
-			if((audio != null) && !audio.isPlaying){
+			if((audio != null) && !audio.isPlaying && clips.Length > 0){
 				audio.clip = clips[nextClip];
 				period = 1.0f / audio.clip.frequency;
 				nextClip++;
@@ -32,7 +32,7 @@ public class PuzzleRadio : MonoBehaviour {
 
 	void FixedUpdate() {
 		timeAcc += Time.deltaTime;
-		if(audio.isPlaying && timeAcc > period * periodFactor){
+		if(audio != null && audio.isPlaying && timeAcc > period * periodFactor){
 			this.rigidbody.AddForce(Vector3.up * effectPower);
 			timeAcc = 0.0f;
 		}
