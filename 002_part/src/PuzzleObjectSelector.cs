@@ -63,10 +63,10 @@ public class PuzzleObjectSelector : MonoBehaviour {
 
 		if(this.currentSelection != null){
 			// Gravity and Freeze control for Selected Objects
-			if(Input.GetKeyDown("g")){
+			if(Input.GetKeyDown("g") && this.currentSelectionScript != null){
 				this.currentSelectionScript.turnGravity();
 			}
-			if(Input.GetKeyDown("f")){
+			if(Input.GetKeyDown("f") && this.currentSelectionScript != null){
 				this.currentSelectionScript.turnFreeze();
 			}
 
