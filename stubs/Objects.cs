@@ -169,6 +169,8 @@ namespace UnityEngine {
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
 
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			if (parentTransform != null) p = parentTransform.InverseTransformPoint(p);
 			p = Quaternion.Inverse(localRotation) * (p - localPosition);

@@ -10,7 +10,7 @@ public class PuzzlePieceUVDebug : MonoBehaviour {
 			Vector3 vector = (Vector3) (mesh.uv[i].x * mesh.tangents[i]);
 			Vector3 binormal = Vector3.Cross(mesh.normals[i], (Vector3) mesh.tangents[i]);
 			vector += mesh.uv[i].y * binormal;
-			vector = this.transform.TransformPoint(vector);
+			vector = this.transform.TransformDirection(vector);
 			Gizmos.DrawRay(this.transform.TransformPoint(mesh.vertices[i]), vector);
 		}
 	}
