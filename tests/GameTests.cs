@@ -133,9 +133,8 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_MorePiecesThanCellsGiveEveryCellItsOwnPiece() {
-		Task load = Task.Run(() => { StartGame(30, 3); Play("frames 1"); });
-		Assert.True(load.Wait(10000));
+	public async Task J4_MorePiecesThanCellsGiveEveryCellItsOwnPiece() {
+		await Task.Run(() => { StartGame(30, 3); Play("frames 1"); }).WaitAsync(TimeSpan.FromSeconds(10));
 		Assert.Equal(27, Find<PuzzlePieceController>().Length);
 		Assert.Equal(27, Find<PuzzlePieceIndex>().Length);
 	}
