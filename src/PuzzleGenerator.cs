@@ -142,7 +142,7 @@ public class PuzzleGenerator : MonoBehaviour {
 		}
 
 		if(options.Count > 0){
-			int rand = (int) Mathf.FloorToInt(UnityEngine.Random.value * options.Count);
+			int rand = Mathf.FloorToInt(UnityEngine.Random.value * options.Count);
 			rand = (rand != options.Count) ? rand : options.Count - 1; // Safety Check
 			puzzleElement selection = options[rand];
 			PuzzleGenerator.puzzleGrid[selection.x, selection.y, selection.z] = true;
@@ -244,7 +244,7 @@ public class PuzzleGenerator : MonoBehaviour {
 	
 			int newPiecesCurrent = 0;
 			foreach(puzzleElement elem in pGE.elements){
-				Vector3 index = new Vector3((float) elem.x, (float) elem.y, (float) elem.z);
+				Vector3 index = new Vector3(elem.x, elem.y, elem.z);
 				if(index == Vector3.zero){
 					isSeedPresent = true;
 				}
@@ -292,11 +292,11 @@ public class PuzzleGenerator : MonoBehaviour {
 			int sz = 0;
 			
 			do{
-				sx = (int) Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
+				sx = Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
 				sx = (sx != this.puzzleSize) ? sx : sx - 1; // Safety Check
-				sy = (int) Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
+				sy = Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
 				sy = (sy != this.puzzleSize) ? sy : sy - 1; // Safety Check
-				sz = (int) Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
+				sz = Mathf.FloorToInt(UnityEngine.Random.value * this.puzzleSize);
 				sz = (sz != this.puzzleSize) ? sz : sz - 1; // Safety Check
 			}while(PuzzleGenerator.puzzleGrid[sx, sy, sz]);
 			
