@@ -118,7 +118,7 @@ public static class PuzzleStart {
 
 		PuzzleObstacleGenerator obstacles = new GameObject("ObstacleGenerator").AddComponent<PuzzleObstacleGenerator>();
 		obstacles.transform.position = new Vector3(0, -1, 0);
-		obstacles.obstacleLayerOffset = new Vector3(0, 1, 0);
+		obstacles.obstacleLayerOffset = Vector3.up;
 		obstacles.obstaclePrefabs = new GameObject[] { Obstacle("Crate", Vector3.one, cube, blank, hits), Obstacle("Beam", new Vector3(0.5f, 0.5f, 2), cube, blank, hits) };
 
 		GameObject radio = Body(Model("Radio", cube, blank), "PGCR", null);

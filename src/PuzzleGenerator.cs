@@ -65,8 +65,8 @@ public class PuzzleGenerator : MonoBehaviour {
 		this.puzzleGroups = new LinkedList<GameObject>();
 		this.puzzleElements = new LinkedList<GameObject>();
 		this.offset = new Vector3(this.puzzlePieceOffset, this.puzzlePieceOffset, this.puzzlePieceOffset);
-		this.transformCorrection = new Vector3(0.0f, 0.0f, 0.0f);
-		this.shift = new Vector3 (0.0f, 0.0f, 0.0f);
+		this.transformCorrection = Vector3.zero;
+		this.shift = Vector3.zero;
 		this.pESize = new Bounds();
 		this.generatePuzzle(this.puzzleSize, this.numPuzzleGroups);
 
@@ -160,8 +160,8 @@ public class PuzzleGenerator : MonoBehaviour {
 		Vector3[] verticesArray = sideMesh.vertices;
 		Vector3[] normalsArray = sideMesh.normals;
 
-		Vector3 tangent = new Vector3 (0.0f, 0.0f, 0.0f);
-		Vector3 vertex = new Vector3 (0.0f, 0.0f, 0.0f);
+		Vector3 tangent = Vector3.zero;
+		Vector3 vertex = Vector3.zero;
 		Vector4[] tangentsArray = sideMesh.tangents;
 		Vector2[] uvArray = sideMesh.uv;
 		
@@ -265,7 +265,7 @@ public class PuzzleGenerator : MonoBehaviour {
 			}
 
 			// Controlling Loose Pieces
-			newPuzzleGroup.rigidbody.inertiaTensor = new Vector3(1.0f, 1.0f, 1.0f);
+			newPuzzleGroup.rigidbody.inertiaTensor = Vector3.one;
 			newPuzzleGroup.transform.Translate(-1.0f * this.transformCorrection / 2.0f);
 
 			// Setting Listener

@@ -13,7 +13,7 @@ public class PuzzleObjectSelector : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		this.hitInfo = new RaycastHit ();
-		this.selectionPoint = new Vector3 (0.0f, 0.0f, 0.0f);
+		this.selectionPoint = Vector3.zero;
 		this.lineRenderer = GetComponent<LineRenderer> ();
 	}
 

@@ -37,7 +37,7 @@ public class PuzzleSelectableObject : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		this.transformAxis = new Vector3(0.0f, 1.0f, 0.0f);
+		this.transformAxis = Vector3.up;
 		Vector3 mousePos = Input.mousePosition;
 		this.rigidbody.constraints = RigidbodyConstraints.None;
 		this.initialMousePos = new Vector3(mousePos.x, mousePos.y, mousePos.z);
