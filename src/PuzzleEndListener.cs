@@ -27,7 +27,7 @@ public class PuzzleEndListener : MonoBehaviour {
 	
 	public void setBounds(Vector3 b)
 	{
-		puzzleBounds = new Vector3(b.x, b.y, b.z);
+		puzzleBounds = b;
 	}
 	
 	public void setElements(GameObject[] elems)

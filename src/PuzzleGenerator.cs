@@ -172,9 +172,7 @@ public class PuzzleGenerator : MonoBehaviour {
 
 		for(int i = 0; i < sideMesh.vertexCount; i++){
 			if(Mathf.Approximately(Vector3.Dot(normalsArray[i], nv), 1.0f)){
-				tangent.x = tangentsArray[i].x;
-				tangent.y = tangentsArray[i].y;
-				tangent.z = tangentsArray[i].z;
+				tangent = tangentsArray[i];
 				Vector3 binormal = Vector3.Cross(normalsArray[i], tangent);
 				udenom = Vector3.Dot(tangent, size);
 				vdenom = Vector3.Dot(binormal, size);
@@ -241,8 +239,7 @@ public class PuzzleGenerator : MonoBehaviour {
 		if(pGE != null){
 			GameObject newPuzzleGroup = GameObject.Instantiate(this.puzzleGroup, this.transform.position, this.transform.rotation) as GameObject;
 			newPuzzleGroup.transform.parent = this.transform;
-	
-			int newPiecesCurrent = 0;
+
 			foreach(puzzleElement elem in pGE.elements){
 				Vector3 index = new Vector3(elem.x, elem.y, elem.z);
 				if(index == Vector3.zero){
@@ -260,8 +257,6 @@ public class PuzzleGenerator : MonoBehaviour {
 				this.puzzleElements.AddLast(newPuzzlePiece);
 
 				this.determinePuzzleSideImage(index, newPuzzlePiece);
-				
-				newPiecesCurrent++;
 			}
 
 			// Controlling Loose Pieces

@@ -43,7 +43,6 @@ public class PuzzleObjectSelector : MonoBehaviour {
 					}
 					
 					this.currentSelection = this.hitInfo.transform;
-					this.selectionPoint = this.hitInfo.point - this.currentSelection.position;
 					this.selectionPoint = this.hitInfo.transform.InverseTransformPoint(this.hitInfo.point);
 				}else if(this.hitInfo.transform.tag == "PGCR"){
 					this.currentSelectionScript = this.hitInfo.transform.GetComponent<PuzzleRadioController>();
@@ -53,7 +52,6 @@ public class PuzzleObjectSelector : MonoBehaviour {
 					}
 
 					this.currentSelection = this.hitInfo.transform;
-					this.selectionPoint = this.hitInfo.point - this.currentSelection.position;
 					this.selectionPoint = this.hitInfo.transform.InverseTransformPoint(this.hitInfo.point);
 				}
 			}

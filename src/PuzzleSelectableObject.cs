@@ -13,12 +13,8 @@ public class PuzzleSelectableObject : MonoBehaviour {
 
 	public void select(Vector3 axis, Vector3 mousePos){
 		this.isSelected = true;
-		this.transformAxis.x = axis.x;
-		this.transformAxis.y = axis.y;
-		this.transformAxis.z = axis.z;
-		this.initialMousePos.x = mousePos.x;
-		this.initialMousePos.y = mousePos.y;
-		this.initialMousePos.z = mousePos.z;
+		this.transformAxis = axis;
+		this.initialMousePos = mousePos;
 	}
 
 	public void turnGravity(){
@@ -38,9 +34,8 @@ public class PuzzleSelectableObject : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		this.transformAxis = Vector3.up;
-		Vector3 mousePos = Input.mousePosition;
 		this.rigidbody.constraints = RigidbodyConstraints.None;
-		this.initialMousePos = new Vector3(mousePos.x, mousePos.y, mousePos.z);
+		this.initialMousePos = Input.mousePosition;
 		this.isSelected = false;
 		this.willTranslate = false;
 		this.willRotate = false;
