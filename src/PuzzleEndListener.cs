@@ -43,19 +43,19 @@ public class PuzzleEndListener : MonoBehaviour {
 		// The renderer's world-space box corners are taken into this object's local space, where
 		// the target box starts at the origin.
 		Bounds b = o.renderer.bounds;
-		Vector3 c = transform.InverseTransformPoint(b.min);
-		Vector3 d = transform.InverseTransformPoint(b.max);
+		Vector3 localMin = transform.InverseTransformPoint(b.min);
+		Vector3 localMax = transform.InverseTransformPoint(b.max);
 
 
 		// The target box is widened by puzzleExtents on every side; with bounds (3,3,3) and 0.05 a
 		// piece passes within -0.05..3.05.
-		Vector3 e = Vector3.one * -puzzleExtents;
-		Vector3 f = puzzleBounds - e;
+		Vector3 lowerLimit = Vector3.one * -puzzleExtents;
+		Vector3 upperLimit = puzzleBounds - lowerLimit;
 
 
 
-		if( d.x <= f.x && d.y <= f.y && d.z <= f.z &&
-		   c.x >= e.x && c.y >= e.y && c.z >= e.z)
+		if( localMax.x <= upperLimit.x && localMax.y <= upperLimit.y && localMax.z <= upperLimit.z &&
+		   localMin.x >= lowerLimit.x && localMin.y >= lowerLimit.y && localMin.z >= lowerLimit.z)
 		{
 			return true;
 		}

@@ -296,15 +296,15 @@ public class PuzzleGenerator : MonoBehaviour {
 			}while(PuzzleGenerator.puzzleGrid[sx, sy, sz]);
 			
 			puzzleGroupElement seed = new puzzleGroupElement();
-			puzzleElement seedElemtn = new puzzleElement();
-			seedElemtn.x = sx;
-			seedElemtn.y = sy;
-			seedElemtn.z = sz;
+			puzzleElement seedElement = new puzzleElement();
+			seedElement.x = sx;
+			seedElement.y = sy;
+			seedElement.z = sz;
 			seed.elements = new LinkedList<puzzleElement>();
-			seed.elements.AddLast(seedElemtn);
+			seed.elements.AddLast(seedElement);
 			
 			processQueue.Enqueue (seed);
-			PuzzleGenerator.puzzleGrid[seedElemtn.x, seedElemtn.y, seedElemtn.z] = true;
+			PuzzleGenerator.puzzleGrid[seedElement.x, seedElement.y, seedElement.z] = true;
 			
 		}
 	}
