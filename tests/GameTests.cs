@@ -56,7 +56,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J1_NumbersTypedInTheMenuReachTheConfigAndOtherTextKeepsTheLast() {
+	public void NumbersTypedInTheMenuReachTheConfigAndOtherTextKeepsTheLast() {
 		Click(480, 195);
 		Play("up 0", "key backspace", "type 12", "frames 1");
 		Assert.Equal(12, PuzzleConfig.numberOfPieces);
@@ -70,7 +70,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J2_PlayLoadsTheGameWithTheTypedValues() {
+	public void PlayLoadsTheGameWithTheTypedValues() {
 		StartGame(8, 4);
 		Play("frames 1");
 		Assert.Equal(1, Application.loadedLevel);
@@ -82,7 +82,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J3_ExitEndsTheProgram() {
+	public void ExitEndsTheProgram() {
 		Console.SetIn(new StringReader("mouse 400 444\ndown 0\nframes 1\nframes 1\nshow\n"));
 		PuzzleStart.Main();
 		Assert.True(Engine.quit);
@@ -90,7 +90,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J4_TheCubeIsCutIntoWholePiecesPaintedOutsideAndCentred() {
+	public void TheCubeIsCutIntoWholePiecesPaintedOutsideAndCentred() {
 		StartGame(8, 4);
 		Play("frames 1");
 		PuzzlePieceIndex[] pieces = Find<PuzzlePieceIndex>();
@@ -133,14 +133,14 @@ public class GameTests {
 	}
 
 	[Fact]
-	public async Task J4_MorePiecesThanCellsGiveEveryCellItsOwnPiece() {
+	public async Task MorePiecesThanCellsGiveEveryCellItsOwnPiece() {
 		await Task.Run(() => { StartGame(30, 3); Play("frames 1"); }).WaitAsync(TimeSpan.FromSeconds(10));
 		Assert.Equal(27, Find<PuzzlePieceController>().Length);
 		Assert.Equal(27, Find<PuzzlePieceIndex>().Length);
 	}
 
 	[Fact]
-	public void J5_TheGroupsFlyFromTheDetonatorAfterTheTimer() {
+	public void TheGroupsFlyFromTheDetonatorAfterTheTimer() {
 		Click(400, 354);
 		Play("up 0", "frames 100");
 		PuzzleGenerator generator = Find<PuzzleGenerator>().Single();
@@ -156,7 +156,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J6_ObstaclesStandInShrinkingRingsUnderTheirGenerator() {
+	public void ObstaclesStandInShrinkingRingsUnderTheirGenerator() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		PuzzleObstacleGenerator rings = Find<PuzzleObstacleGenerator>().Single();
@@ -178,7 +178,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J7_DraggingPushesAndSpinsTheGrabbedGroupWithinReach() {
+	public void DraggingPushesAndSpinsTheGrabbedGroupWithinReach() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		foreach (PuzzlePieceController g in Find<PuzzlePieceController>()) g.rigidbody.useGravity = true;
@@ -208,7 +208,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J8_GAndFToggleGravityAndFreezeOnTheGrabbedObjectOnly() {
+	public void GAndFToggleGravityAndFreezeOnTheGrabbedObjectOnly() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		Rigidbody radio = Find<PuzzleRadio>().Single().rigidbody;
@@ -224,7 +224,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J9_TheRadioPlaysItsClipsInTurnAndXSwitchesItOffAndOn() {
+	public void TheRadioPlaysItsClipsInTurnAndXSwitchesItOffAndOn() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		AudioSource radio = Find<PuzzleRadio>().Single().audio;
@@ -241,7 +241,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J10_OnlyAHardKnockPlaysAHitSound() {
+	public void OnlyAHardKnockPlaysAHitSound() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		Transform piece = Find<PuzzlePieceIndex>()[0].transform;
@@ -257,7 +257,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J11_TheCameraTurnsWithPitchClampedZoomsWithinLimitsHoldsAndLeaves() {
+	public void TheCameraTurnsWithPitchClampedZoomsWithinLimitsHoldsAndLeaves() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		Transform camera = Camera.main.transform;
@@ -278,14 +278,14 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J12_TheBackgroundFillsTheScreenAfterAResize() {
+	public void TheBackgroundFillsTheScreenAfterAResize() {
 		Click(400, 354);
 		Play("up 0", "screen 1024 768", "frames 1");
 		Assert.Equal("[0, 0, 1024, 768]", Find<GUITexture>().Single().pixelInset.ToString());
 	}
 
 	[Fact]
-	public void J13_AWholeCubeFinishesAfterTheStartDelayWithADraggableWindow() {
+	public void AWholeCubeFinishesAfterTheStartDelayWithADraggableWindow() {
 		StartGame(1, 3);
 		Play("frames 120");
 		Assert.DoesNotContain("GAME FINISHED!", output.ToString());
@@ -300,7 +300,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J13_APieceOutsideTheWidenedBoxKeepsTheGameGoing() {
+	public void APieceOutsideTheWidenedBoxKeepsTheGameGoing() {
 		Click(400, 354);
 		Play("up 0", "frames 1");
 		Find<PuzzleGenerator>().Single().willExplode = false;
@@ -314,7 +314,7 @@ public class GameTests {
 	}
 
 	[Fact]
-	public void J14_GizmosDrawTheBoxAxesTheRingsAndTheUVRays() {
+	public void GizmosDrawTheBoxAxesTheRingsAndTheUVRays() {
 		Click(400, 354);
 		Play("up 0", "frames 1", "show");
 		Assert.Contains("RGB(1, 0, 0) line (-1.60, -1.60, -1.60) to (1.60, -1.60, -1.60)", Engine.gizmos);
